@@ -1,0 +1,5 @@
+public enum BattleEffectScope
+{
+    Round,
+    Step
+}

@@ -1,0 +1,6 @@
+public enum BattleEffectType
+{
+    BonusDefence,
+    DamageAmplify,
+    StaminaRegenDebuff
+}

@@ -1,0 +1,6 @@
+public struct CardUsedEvent
+{
+    public BattleEntity User;
+    public CardData Card;
+    public int Step;
+}

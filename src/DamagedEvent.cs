@@ -1,0 +1,6 @@
+public struct DamagedEvent
+{
+    public BattleEntity Target;
+    public BattleEntity Source;
+    public int Amount;
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+// Маркер-компонент для поиска врагов.
+public class EnemyTag : MonoBehaviour { }

@@ -1,0 +1,5 @@
+public struct KillEvent
+{
+    public BattleEntity Killer;
+    public BattleEntity Victim;
+}

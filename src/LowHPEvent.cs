@@ -1,0 +1,5 @@
+public struct LowHPEvent
+{
+    public BattleEntity Entity;
+    public float HPPercent;
+}

@@ -1,0 +1,19 @@
+public enum PassiveEffectType
+{
+    DamageBoost,
+    DefenceBoost,
+    StaminaBoost,
+    StaminaRegenBoost,
+    HPBoost,
+    StaminaCostReduce,
+    Thorns,
+    Vampirism,
+    Rage,
+    LastStand,
+    Momentum,
+    RegenOnRoundEnd,
+    Berserk,
+    Assassin,
+    Execution,
+    Adrenaline
+}

@@ -1,0 +1,10 @@
+public enum PassiveTrigger
+{
+    Constant,
+    OnRoundStart,
+    OnRoundEnd,
+    OnDamaged,
+    OnCardUsed,
+    OnKill,
+    OnLowHP
+}

@@ -1,0 +1,4 @@
+public struct RoundEndEvent
+{
+    public int Round;
+}

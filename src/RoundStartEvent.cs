@@ -1,0 +1,4 @@
+public struct RoundStartEvent
+{
+    public int Round;
+}

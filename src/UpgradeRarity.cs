@@ -1,0 +1,6 @@
+public enum UpgradeRarity
+{
+    White,
+    Blue,
+    Gold
+}

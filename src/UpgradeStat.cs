@@ -1,0 +1,8 @@
+public enum UpgradeStat
+{
+    Damage,
+    Defence,
+    MaxHP,
+    MaxStamina,
+    StaminaRegen
+}
