@@ -92,7 +92,7 @@ public class BlockEffect : ICardEffect
         ctx.self.PlayAnimation(ctx.selfCard.animationTrigger);
 
         int bonusReduction = Mathf.RoundToInt(ctx.selfCard.damageCoefficient);
-        ctx.self.Effects.Add(new BattleEffect(BattleEffectType.BonusDefence, bonusReduction, 1, BattleEffectScope.Step));
+        ctx.self.Effects.Add(new BattleEffect(BattleEffectType.BonusArmor, bonusReduction, 1, BattleEffectScope.Step));
 
         await ctx.WaitSelfAnimAsync(token);
     }
@@ -106,7 +106,7 @@ public class FeintEffect : ICardEffect
         ctx.self.PlayAnimation(ctx.selfCard.animationTrigger);
 
         int bonusReduction = Mathf.RoundToInt(ctx.selfCard.damageCoefficient);
-        ctx.self.Effects.Add(new BattleEffect(BattleEffectType.BonusDefence, bonusReduction, 1, BattleEffectScope.Step));
+        ctx.self.Effects.Add(new BattleEffect(BattleEffectType.BonusArmor, bonusReduction, 1, BattleEffectScope.Step));
 
         await ctx.WaitSelfAnimAsync(token);
     }

@@ -1,5 +1,0 @@
-public enum BattleEffectScope
-{
-    Round,
-    Step
-}

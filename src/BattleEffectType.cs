@@ -1,6 +1,0 @@
-public enum BattleEffectType
-{
-    BonusDefence,
-    DamageAmplify,
-    StaminaRegenDebuff
-}
