@@ -1,0 +1,49 @@
+// Stand-in for Unity's rendering-side objects (there is no renderer): Light, ParticleSystem, Shader, Material, Sprite, Gizmos.
+using System.Collections.Generic;
+
+namespace UnityEngine;
+
+public class Light : Behaviour
+{
+    [field: SerializeField] public float intensity { get; set; } = 1f;
+    [field: SerializeField] public Color color { get; set; } = Color.white;
+}
+
+public class ParticleSystem : Component
+{
+    public bool isPlaying { get; private set; }
+    public void Play() => isPlaying = true;
+    public void Stop() => isPlaying = false;
+}
+
+public sealed class Shader : Object
+{
+    static readonly Dictionary<string, Shader> _all = new();
+    public static Shader Find(string name) => _all.TryGetValue(name, out var s) ? s : _all[name] = new Shader { name = name };
+    public static int PropertyToID(string name) => Names.Hash(name);
+}
+
+public class Material : Object
+{
+    readonly Dictionary<int, object> _p = new();
+    public Material(Shader shader) { this.shader = shader; name = shader ? shader.name : ""; }
+    public Material(Material source) { shader = source.shader; name = source.name; foreach (var kv in source._p) _p[kv.Key] = kv.Value; }
+    public Shader shader { get; set; }
+    public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
+    public void SetColor(int nameID, Color value) => _p[nameID] = value;
+    public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
+    public Color GetColor(int nameID) => _p.TryGetValue(nameID, out var v) && v is Color c ? c : Color.white;
+    public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
+    public void SetFloat(int nameID, float value) => _p[nameID] = value;
+    public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
+    public float GetFloat(int nameID) => _p.TryGetValue(nameID, out var v) && v is float f ? f : 0f;
+}
+
+public class Sprite : Object { }
+
+public static class Gizmos
+{
+    public static Color color { get; set; } = Color.white;
+    public static void DrawWireSphere(Vector3 center, float radius) { }
+    public static void DrawLine(Vector3 from, Vector3 to) { }
+}
