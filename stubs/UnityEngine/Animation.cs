@@ -60,6 +60,7 @@ public class Animator : Behaviour
 
     public RuntimeAnimatorController runtimeAnimatorController { get => _controller; set { _controller = value; Stop(); } }
     public static int StringToHash(string name) => Names.Hash(name);
+    internal string Playing => _clip?.name;
 
     public void SetTrigger(string name) { if (!Begin(name)) _params[name] = true; }
     public void SetTrigger(int id) => SetTrigger(Names.Of(id));

@@ -422,6 +422,5 @@ internal static class World
         quit = false;
         pendingLoad = null;
         activeScene = "";
-        Time.frame = 0;
     }
 }

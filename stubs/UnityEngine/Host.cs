@@ -63,7 +63,7 @@ public static class Host
     public static void Execute(string commandLine)
     {
         CultureInfo.CurrentCulture = Inv;
-        World.FlushLoad();
+        if (World.pendingLoad != null) RunFrames(1);
         var line = StripComment(commandLine ?? "").Trim();
         if (line.Length == 0) return;
         var sp = line.IndexOfAny(new[] { ' ', '\t' });
@@ -119,7 +119,8 @@ public static class Host
                 PrintScreen();
                 return;
             case "where" when rest.Length > 0 && Target(rest) is { } g:
-                Console.Out.WriteLine($"{rest}: position {g.transform.position} rotation {g.transform.eulerAngles}");
+                var clip = g.GetComponentInChildren<Animator>()?.Playing;
+                Console.Out.WriteLine($"{rest}: position {g.transform.position} rotation {g.transform.eulerAngles}" + (clip == null ? "" : $" playing {clip}"));
                 return;
             case "where":
                 return;
@@ -261,7 +262,8 @@ public static class Host
             var canvas = root.GetComponent<Canvas>();
             if (canvas == null || !canvas.enabled || root.transform.parentT?.go.GetComponentsInParent<Canvas>().Any(c => c.enabled) == true) continue;
             sb.Append("Canvas ").Append(Label(root, active)).AppendLine(canvas.renderMode == RenderMode.WorldSpace ? " (world)" : "");
-            foreach (var g in World.Subtree(root).Where(x => x.activeInHierarchy))
+            // what a CanvasGroup with alpha 0 holds is not seen
+            foreach (var g in World.Subtree(root).Where(x => x.activeInHierarchy && x.transform.parentT?.go.GetComponentsInParent<CanvasGroup>().Any(c => c.enabled && c.alpha <= 0f) != true))
                 if (Describe(g) is { } d) sb.Append("  ").Append(Label(g, active)).Append(": ").AppendLine(d);
         }
         sb.Append("Cursor: visible=").Append(Cursor.visible ? "true" : "false").Append(" lock=").AppendLine(Cursor.lockState.ToString());
