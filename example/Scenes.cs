@@ -102,6 +102,19 @@ public static class Scenes
         GameObject axeModel = Obj("AxeModel", model.transform);
         Transform spawn = Obj("SpawnPoint", null, Vector3.zero).transform;
 
+        // Раньше HUD: Esc при открытой лечилке сначала видит GameSaveManager (порядок Update как в сцене)
+        GameObject game = Obj("GameSystems");
+        var resetter = game.AddComponent<WorldResetter>();
+        resetter.spawnPoint = spawn;
+        resetter.player = player;
+        resetter.controller = controller;
+        var save = game.AddComponent<GameSaveManager>();
+        save.skillDatabase = Assets.SkillDatabase;
+        save.player = player;
+        save.controller = controller;
+        save.worldResetter = resetter;
+        var skills = game.AddComponent<SkillManager>();
+
         // Сундуки и дверь (подсказки — world-space канвасы на них)
         var skillChest = Chest<ChestInteractable>("SkillChest", 4f, "[E] Открыть");
         Set(skillChest, "possibleSkills", new List<SkillData>
@@ -299,17 +312,6 @@ public static class Scenes
         var popups = battle.AddComponent<DamagePopupSpawner>();
         Set(popups, "popupPrefab", Assets.DamagePopupPrefab);
 
-        GameObject game = Obj("GameSystems");
-        var resetter = game.AddComponent<WorldResetter>();
-        resetter.spawnPoint = spawn;
-        resetter.player = player;
-        resetter.controller = controller;
-        var save = game.AddComponent<GameSaveManager>();
-        save.skillDatabase = Assets.SkillDatabase;
-        save.player = player;
-        save.controller = controller;
-        save.worldResetter = resetter;
-        var skills = game.AddComponent<SkillManager>();
 
         var f = new Dictionary<string, object>
         {
