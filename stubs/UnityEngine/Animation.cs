@@ -66,12 +66,8 @@ public class Animator : Behaviour
     public void SetTrigger(int id) => SetTrigger(Names.Of(id));
     public void SetBool(string name, bool value) => _params[name] = value;
     public void SetBool(int id, bool value) => SetBool(Names.Of(id), value);
-    public bool GetBool(string name) => _params.TryGetValue(name, out var v) && v is true;
-    public bool GetBool(int id) => GetBool(Names.Of(id));
     public void SetFloat(string name, float value) => _params[name] = value;
     public void SetFloat(int id, float value) => SetFloat(Names.Of(id), value);
-    public float GetFloat(string name) => _params.TryGetValue(name, out var v) && v is float f ? f : 0f;
-    public float GetFloat(int id) => GetFloat(Names.Of(id));
     public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => _clip is null ? default : new AnimatorStateInfo(_clip.name, (float)_time, _clip.length);
 
     bool Begin(string name)

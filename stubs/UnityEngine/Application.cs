@@ -40,7 +40,6 @@ public static class Time
     public static float time => frame / 60f;
     public static float unscaledTime => time;
     public static float realtimeSinceStartup => time;
-    public static float timeScale { get; set; } = 1f;
 }
 
 public static class Screen
@@ -63,12 +62,7 @@ public static class PlayerPrefs
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
     public static void SetFloat(string key, float value) => D[key] = value.ToString("R", Inv);
     public static float GetFloat(string key, float defaultValue = 0f) => D.TryGetValue(key, out var s) && float.TryParse(s, NumberStyles.Float, Inv, out var v) ? v : defaultValue;
-    public static void SetInt(string key, int value) => D[key] = value.ToString(Inv);
-    public static int GetInt(string key, int defaultValue = 0) => D.TryGetValue(key, out var s) && int.TryParse(s, NumberStyles.Integer, Inv, out var v) ? v : defaultValue;
-    public static void SetString(string key, string value) => D[key] = value;
-    public static string GetString(string key, string defaultValue = "") => D.TryGetValue(key, out var s) ? s : defaultValue;
     public static bool HasKey(string key) => D.ContainsKey(key);
-    public static void DeleteKey(string key) => D.Remove(key);
     public static void Save() { if (_d != null) File.WriteAllText(FilePath, JsonSerializer.Serialize(_d)); }
     internal static void Forget() => _d = null;
 }

@@ -37,8 +37,7 @@ internal static class World
     {
         try
         {
-            var r = m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
-            if (r is IEnumerator e && target is MonoBehaviour mb) StartCo(mb, e);
+            m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
         }
         catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
         catch (Exception e) { Debug.LogException(e); }
@@ -339,7 +338,6 @@ internal static class World
         Guard(Cysharp.Threading.Tasks.UniTaskLoop.RunFrame);
         RunRoutines(false);
         Updates("Update", true);
-        Updates("LateUpdate", false);
         Triggers();
         LayoutGroup.LayoutAll();
         RunRoutines(true);
@@ -369,7 +367,7 @@ internal static class World
                 Call(b, m);
     }
 
-    // OnTriggerEnter/Exit when a CharacterController's bounds start/stop overlapping an enabled trigger's, sent to both objects.
+    // OnTriggerEnter when a CharacterController's bounds start to overlap an enabled trigger's, sent to both objects.
     static bool On(Collider c) => Object.Alive(c) && c.enabled && Live(c.go);
     static void Triggers()
     {
@@ -379,11 +377,10 @@ internal static class World
             foreach (var tr in cols.Where(c => c.isTrigger && c is not CharacterController && !ReferenceEquals(c.go, cc.go)))
             {
                 if (!On(cc) || !On(tr)) continue;
-                bool hit = cc.bounds.Intersects(tr.bounds);
-                var msg = hit && overlaps.Add((cc, tr)) ? "OnTriggerEnter" : !hit && overlaps.Remove((cc, tr)) ? "OnTriggerExit" : null;
-                if (msg == null) continue;
-                Deliver(tr.go, msg, 1, _ => cc);
-                Deliver(cc.go, msg, 1, _ => tr);
+                if (!cc.bounds.Intersects(tr.bounds)) { overlaps.Remove((cc, tr)); continue; }
+                if (!overlaps.Add((cc, tr))) continue;
+                Deliver(tr.go, "OnTriggerEnter", 1, _ => cc);
+                Deliver(cc.go, "OnTriggerEnter", 1, _ => tr);
             }
     }
 

@@ -50,7 +50,6 @@ public sealed class GameObject : Object
             if (includeInactive || t.go.activeInHierarchy) r.AddRange(t.go.comps.OfType<T>());
         return r.ToArray();
     }
-    public bool CompareTag(string tag) => this.tag == tag;
     public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
         World.Send(this, methodName, value, options == SendMessageOptions.RequireReceiver);
     public static GameObject Find(string name) => World.Ordered().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
@@ -71,7 +70,6 @@ public class Component : Object
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     public T GetComponentInParent<T>(bool includeInactive = false) => go.GetComponentInParent<T>(includeInactive);
     public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
-    public bool CompareTag(string tag) => go.CompareTag(tag);
     public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
 }
 
@@ -105,8 +103,6 @@ public class Transform : Component
     public Vector3 localEulerAngles { get => _lr.eulerAngles; set => _lr = Quaternion.Euler(value); }
     public Transform parent { get => parentT; set => SetParent(value); }
     public Transform root => parentT is null ? this : parentT.root;
-    public int childCount => kids.Count;
-    public Transform GetChild(int index) => kids[index];
 
     public Vector3 position
     {
@@ -136,7 +132,6 @@ public class Transform : Component
         return new Vector3(Div(v.x, _ls.x), Div(v.y, _ls.y), Div(v.z, _ls.z));
     }
     internal static float Div(float a, float b) => b == 0 ? 0 : a / b;
-    public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
     public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
     public void LookAt(Transform target) => LookAt(target.position);
@@ -154,21 +149,12 @@ public class Transform : Component
 
 public sealed class RectTransform : Transform
 {
-    [field: SerializeField] public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
     public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
 }
 
 public class YieldInstruction { }
 public sealed class WaitForSeconds : YieldInstruction { internal readonly float seconds; public WaitForSeconds(float seconds) => this.seconds = seconds; }
 public sealed class WaitForEndOfFrame : YieldInstruction { }
-public abstract class CustomYieldInstruction : IEnumerator
-{
-    public abstract bool keepWaiting { get; }
-    public object Current => null;
-    public bool MoveNext() => keepWaiting;
-    public virtual void Reset() { }
-}
-public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> _p; public WaitUntil(Func<bool> predicate) => _p = predicate; public override bool keepWaiting => !_p(); }
 public sealed class Coroutine : YieldInstruction
 {
     internal MonoBehaviour owner;

@@ -10,7 +10,7 @@ namespace UnityEngine;
 
 [Flags]
 public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-public enum FindObjectsSortMode { None, InstanceID }
+public enum FindObjectsSortMode { None }
 public enum FindObjectsInactive { Exclude, Include }
 
 public class Object
@@ -27,7 +27,6 @@ public class Object
         set { if (this is Component c && c.go is not null) c.go._name = value ?? ""; else _name = value ?? ""; }
     }
 
-    public int GetInstanceID() => _id;
     public override string ToString() => $"{name} ({GetType().FullName})";
     public override bool Equals(object other) => other is Object o ? this == o : other is null && !Alive(this);
     public override int GetHashCode() => _id;
@@ -55,12 +54,7 @@ public class Object
         World.FindAll<T>(findObjectsInactive == FindObjectsInactive.Include).FirstOrDefault();
     public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive = FindObjectsInactive.Exclude) where T : Object => FindAnyObjectByType<T>(findObjectsInactive);
     public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object => World.FindAll<T>(includeInactive).ToArray();
-    public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => FindObjectsByType<T>(FindObjectsInactive.Exclude, sortMode);
-    public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object
-    {
-        var r = World.FindAll<T>(findObjectsInactive == FindObjectsInactive.Include);
-        return (sortMode == FindObjectsSortMode.InstanceID ? r.OrderBy(o => o.GetInstanceID()) : r).ToArray();
-    }
+    public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => World.FindAll<T>(false).ToArray();
 }
 
 public class ScriptableObject : Object
@@ -137,12 +131,11 @@ internal static class Ser
 [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 public abstract class PropertyAttribute : Attribute { }
 [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
-[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : PropertyAttribute { public SpaceAttribute(float height = 8f) { } }
 public class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
 public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
 public class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
 public class MinAttribute : PropertyAttribute { public MinAttribute(float min) { } }
-[AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } public string fileName { get; set; } public int order { get; set; } }
+[AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } }
 [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }

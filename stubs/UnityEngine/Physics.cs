@@ -87,7 +87,6 @@ public class CharacterController : Collider
     [field: SerializeField] public Vector3 center { get; set; }
     [field: SerializeField] public float height { get; set; } = 2f;
     [field: SerializeField] public float radius { get; set; } = 0.5f;
-    public bool isGrounded => true;
     public override Bounds bounds
     {
         get
@@ -130,9 +129,4 @@ public class Camera : Behaviour
 
     public Ray ScreenPointToRay(Vector3 pos) => new Ray(transform.position,
         transform.rotation * new Vector3((2f * pos.x / Screen.width - 1f) * TanHalf * aspect, (2f * pos.y / Screen.height - 1f) * TanHalf, 1f));
-    public Vector3 WorldToScreenPoint(Vector3 position)
-    {
-        var l = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-        return new Vector3((Transform.Div(l.x, l.z * TanHalf * aspect) + 1f) * 0.5f * Screen.width, (Transform.Div(l.y, l.z * TanHalf) + 1f) * 0.5f * Screen.height, l.z);
-    }
 }

@@ -45,5 +45,4 @@ public static class Gizmos
 {
     public static Color color { get; set; } = Color.white;
     public static void DrawWireSphere(Vector3 center, float radius) { }
-    public static void DrawLine(Vector3 from, Vector3 to) { }
 }

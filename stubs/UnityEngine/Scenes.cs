@@ -7,21 +7,15 @@ namespace UnityEngine.SceneManagement;
 public struct Scene
 {
     public string name { get; internal set; }
-    public int buildIndex { get; internal set; }
-    public bool IsValid() => !string.IsNullOrEmpty(name);
 }
 
 public static class SceneManager
 {
     internal static readonly Dictionary<string, Action> builders = new();
-    static readonly List<string> _order = new();
 
     // Host API (not Unity): the program registers the function that builds each scene.
     public static void RegisterBuilder(string sceneName, Action builder)
-    {
-        if (!builders.ContainsKey(sceneName)) _order.Add(sceneName);
-        builders[sceneName] = builder;
-    }
+        => builders[sceneName] = builder;
 
     // Completes at the end of the current frame, or at the start of the next one when called between frames.
     public static void LoadScene(string sceneName)
@@ -29,5 +23,5 @@ public static class SceneManager
         if (builders.ContainsKey(sceneName)) World.pendingLoad = sceneName;
         else Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been registered.");
     }
-    public static Scene GetActiveScene() => new Scene { name = World.activeScene, buildIndex = _order.IndexOf(World.activeScene) };
+    public static Scene GetActiveScene() => new Scene { name = World.activeScene };
 }

@@ -11,7 +11,6 @@ public class Graphic : UIBehaviour
 {
     [field: SerializeField] public Color color { get; set; } = Color.white;
     [field: SerializeField] public Material material { get; set; }
-    public RectTransform rectTransform => transform as RectTransform;
 }
 
 public class MaskableGraphic : Graphic { }

@@ -27,9 +27,7 @@ namespace UnityEngine.Playables
 
         public void Play()
         {
-            if (!IsValid() || data.playing) return;
-            data.playing = true;
-            foreach (PlayableNode n in data.nodes.ToArray()) n.behaviour?.OnGraphStart(new Playable(n));
+            if (IsValid()) data.playing = true;
         }
 
         public void Stop()
@@ -115,7 +113,6 @@ namespace UnityEngine.Playables
 
     public abstract class PlayableBehaviour
     {
-        public virtual void OnGraphStart(Playable playable) { }
         public virtual void OnGraphStop(Playable playable) { }
         public virtual void OnPlayableDestroy(Playable playable) { }
         public virtual void ProcessFrame(Playable playable, FrameData info, object playerData) { }

@@ -37,14 +37,12 @@ namespace UnityEngine.Timeline
         public double duration { get; set; }
         public double end => start + duration;
         public Object asset { get; set; }
-        public string displayName { get; set; }
     }
 
     public abstract class TrackAsset : PlayableAsset
     {
         internal readonly List<TimelineClip> clips = new();
 
-        public IEnumerable<TimelineClip> GetClips() => clips;
 
         // As in Unity: a new clip goes after the last one; its length is the asset's duration, else 5 s.
         public TimelineClip CreateClip<T>() where T : PlayableAsset
@@ -53,7 +51,7 @@ namespace UnityEngine.Timeline
             double d = asset.duration;
             var clip = new TimelineClip
             {
-                asset = asset, start = duration, displayName = typeof(T).Name,
+                asset = asset, start = duration,
                 duration = double.IsInfinity(d) || d <= 0 ? 5.0 : d
             };
             clips.Add(clip);
