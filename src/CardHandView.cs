@@ -21,7 +21,6 @@ public class CardHandView : MonoBehaviour
     private readonly List<CardInstance> _hand = new List<CardInstance>();
     private readonly List<CardView> _views = new List<CardView>();
     private readonly List<CardInstance> _confirmed = new List<CardInstance>();
-    private bool _interactable;
 
     public void ShowHand(List<CardInstance> hand)
     {
@@ -39,7 +38,6 @@ public class CardHandView : MonoBehaviour
         {
             var view = Instantiate(cardPrefab, cardContainer).GetComponent<CardView>();
             view.Setup(card.Data, selectedRaise);
-            view.button.interactable = _interactable;
             view.button.onClick.AddListener(() => OnCardClicked(card));
             _hand.Add(card);
             _views.Add(view);
@@ -50,7 +48,6 @@ public class CardHandView : MonoBehaviour
 
     public void SetInteractable(bool interactable)
     {
-        _interactable = interactable;
         foreach (var view in _views)
             view.button.interactable = interactable;
     }

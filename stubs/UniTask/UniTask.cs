@@ -13,7 +13,6 @@ namespace Cysharp.Threading.Tasks
         readonly UniTaskCompletionSource source;   // null: completed successfully
 
         internal UniTask(UniTaskCompletionSource source) { this.source = source; }
-        internal UniTaskCompletionSource Source => source;
 
         public static UniTask CompletedTask => default;
 
