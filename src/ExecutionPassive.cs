@@ -18,7 +18,7 @@ public class ExecutionPassive : IPassiveEffect
     {
         // Реагируем когда владелец нанёс урон
         bus.Damaged
-            .Where(evt => evt.Source == owner && evt.Target != null && evt.Target.IsAlive)
+            .Where(evt => evt.Source == owner && evt.Amount > 0 && evt.Target != null && evt.Target.IsAlive)
             .Subscribe(evt =>
             {
                 float targetHpRatio = (float)evt.Target.currentHP / evt.Target.EffectiveMaxHP;

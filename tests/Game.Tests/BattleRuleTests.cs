@@ -216,6 +216,10 @@ public class BattleRuleTests : GameTest
         Assert.Equal(1.3f, p.StatsModifier.damageMult, 4);
         e.TakeDamage(50, p);
         Assert.Equal(10, e.currentHP);   // 17 %: above the 15 % line
+        e.StatsModifier.bonusDefence = 5;
+        e.TakeDamage(10, p);   // 5 dealt (8 %): the finishing blow of 5 is absorbed, and that ends it
+        Assert.Equal(5, e.currentHP);
+        e.StatsModifier.bonusDefence = 0;
         e.TakeDamage(2, p);
         Assert.False(e.IsAlive);
     }
