@@ -53,7 +53,7 @@ public class DamagePopup : MonoBehaviour
         while (elapsed < duration)
         {
             elapsed += Time.deltaTime;
-            float t = elapsed / duration;
+            float t = Mathf.Clamp01(elapsed / duration);
 
             // Подъём: быстро вверх в начале, замедляется к концу
             float riseT = 1f - Mathf.Pow(1f - t, riseSpeed);

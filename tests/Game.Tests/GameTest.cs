@@ -108,7 +108,12 @@ public abstract class GameTest : IDisposable
         for (int i = 1; i <= PlayerBattleEntity.HandSize && !Player.IsReadyToConfirm(); i++)
             Run("click Card(Clone)" + (i > 1 ? "#" + i : ""));
         Run("click Confirm");
-        WaitUntil(() => Text("Round") != round || Won || !BattleManager.Instance.IsBattleActive);
+        WaitUntil(() =>
+        {
+            // the damage popups rise to their end with their position a number
+            Assert.All(UnityEngine.Object.FindObjectsByType<DamagePopup>(FindObjectsSortMode.None), d => Assert.False(float.IsNaN(d.transform.position.y)));
+            return Text("Round") != round || Won || !BattleManager.Instance.IsBattleActive;
+        });
     }
 
     // After a victory: wait for the upgrade cards, pick the first (select, then confirm), let the battle end
