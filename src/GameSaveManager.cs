@@ -170,7 +170,7 @@ public class GameSaveManager : MonoBehaviour
             _weaponSelectUI?.ApplyWeaponByName(data.selectedWeaponName);
 
         if (data.playerHP >= 0)
-            player.currentHP = Mathf.Clamp(data.playerHP, 1, player.EffectiveMaxHP);
+            player.RestoreHP(Mathf.Clamp(data.playerHP, 1, player.EffectiveMaxHP));
 
         if (skillDatabase != null)
         {

@@ -57,6 +57,13 @@ public class PlayerBattleEntity : BattleEntity
         PendingBonusRegen = 0;
     }
 
+    // HP из сохранения: первый бой после загрузки начинается с него, а не с полного
+    public void RestoreHP(int hp)
+    {
+        currentHP = hp;
+        _hasBattleInitialized = true;
+    }
+
     protected override void OnHealthChanged()
     {
         GetBattleUI()?.UpdatePlayerHP(currentHP, EffectiveMaxHP);

@@ -210,6 +210,10 @@ public class WorldTests : GameTest
         Assert.False(Find("Gate").activeSelf);
         Assert.Equal(150, Object.FindAnyObjectByType<DragonBattleEntity>().currentHP);
         Assert.True(ThirdPersonController.Instance.enabled);
+        Run("mouse 660 540");   // facing +z again
+        WalkAround(31);   // the first battle after the load starts with the saved HP
+        Assert.True(BattleManager.Instance.IsBattleActive);
+        Assert.Contains($"PlayerHP: slider {hp}/120", Screen());
     }
 
     [Fact]
