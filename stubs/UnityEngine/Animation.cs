@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator: parameters, clips played by trigger name, state info, animation events sent with SendMessage.
+// Stand-in for Unity's Animator: clips played by trigger name, state info, animation events sent to the object's scripts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,10 +20,8 @@ internal static class Names
 
 public sealed class AnimationEvent
 {
-    public string functionName = "", stringParameter = "";
-    public float time, floatParameter;
-    public int intParameter;
-    public Object objectReferenceParameter;
+    public string functionName = "";
+    public float time;
 }
 
 public sealed class AnimationClip : Object
@@ -51,10 +49,10 @@ public struct AnimatorStateInfo
 }
 
 // SetTrigger with a clip's name (in the current controller) plays that clip from its start; at its end the state is empty again.
+// Other parameters do nothing: there are no transitions.
 public class Animator : Behaviour
 {
     [SerializeField] RuntimeAnimatorController _controller;
-    readonly Dictionary<string, object> _params = new();
     AnimationClip _clip;
     double _time;
 
@@ -62,11 +60,11 @@ public class Animator : Behaviour
     public static int StringToHash(string name) => Names.Hash(name);
     internal string Playing => _clip?.name;
 
-    public void SetTrigger(string name) { if (!Begin(name)) _params[name] = true; }
+    public void SetTrigger(string name) => Begin(name);
     public void SetTrigger(int id) => SetTrigger(Names.Of(id));
-    public void SetBool(string name, bool value) => _params[name] = value;
+    public void SetBool(string name, bool value) { }
     public void SetBool(int id, bool value) => SetBool(Names.Of(id), value);
-    public void SetFloat(string name, float value) => _params[name] = value;
+    public void SetFloat(string name, float value) { }
     public void SetFloat(int id, float value) => SetFloat(Names.Of(id), value);
     public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => _clip is null ? default : new AnimatorStateInfo(_clip.name, (float)_time, _clip.length);
 

@@ -47,6 +47,6 @@ namespace UnityEngine.Audio
     {
         readonly Dictionary<string, float> _values = new();
         public bool SetFloat(string name, float value) { _values[name] = value; return true; }
-        public bool GetFloat(string name, out float value) { _values.TryGetValue(name, out value); return true; }
+        public bool GetFloat(string name, out float value) => _values.TryGetValue(name, out value);
     }
 }

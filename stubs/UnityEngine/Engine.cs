@@ -22,14 +22,14 @@ internal static class World
     internal static bool quit;
     internal static string pendingLoad, activeScene = "";
 
-    // ── messages: any visibility, the most derived declaration wins (argc -1: none or one parameter) ──
+    // ── messages: any visibility, the most derived declaration wins ──
     static readonly Dictionary<(Type, string, int), MethodInfo> _methods = new();
     internal static MethodInfo Find(Type t, string name, int argc)
     {
         if (_methods.TryGetValue((t, name, argc), out var m)) return m;
         for (var x = t; x != null && m == null; x = x.BaseType)
             m = x.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                .FirstOrDefault(i => i.Name == name && !i.IsGenericMethodDefinition && (argc < 0 ? i.GetParameters().Length <= 1 : i.GetParameters().Length == argc));
+                .FirstOrDefault(i => i.Name == name && !i.IsGenericMethodDefinition && i.GetParameters().Length == argc);
         return _methods[(t, name, argc)] = m;
     }
 
@@ -56,21 +56,14 @@ internal static class World
                 {
                     any = true;
                     var t = m.GetParameters().FirstOrDefault()?.ParameterType;
-                    Call(c, m, t == null ? null : arg(t) ?? (t.IsValueType ? Activator.CreateInstance(t) : null));
+                    Call(c, m, t == null ? null : arg(t));
                 }
         return any;
     }
 
-    internal static void Send(GameObject g, string name, object value, bool require)
-    {
-        if (!Deliver(g, name, -1, _ => value) && require && Live(g)) Debug.LogError($"SendMessage {name} has no receiver!");
-    }
-
     internal static void AnimEvent(GameObject g, AnimationEvent e, AnimationClip clip)
     {
-        object Arg(Type t) => t == typeof(float) ? e.floatParameter : t == typeof(int) ? e.intParameter : t == typeof(string) ? e.stringParameter
-            : t == typeof(AnimationEvent) ? e : t.IsInstanceOfType(e.objectReferenceParameter) ? e.objectReferenceParameter : null;
-        if (!Deliver(g, e.functionName, -1, Arg))
+        if (!Deliver(g, e.functionName, 0, null))
             Debug.LogError($"'{g.name}' AnimationEvent '{e.functionName}' on animation '{clip.name}' has no receiver! Are you missing a component?");
     }
 

@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine;
 
-public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 public sealed class GameObject : Object
 {
     internal readonly List<Component> comps = new();
@@ -37,7 +35,6 @@ public sealed class GameObject : Object
     public Component AddComponent(Type componentType) => World.Add(this, componentType);
     public T GetComponent<T>() { foreach (var c in comps) if (c is T t) return t; return default; }
     public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
-    public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
     public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
     public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
@@ -50,8 +47,6 @@ public sealed class GameObject : Object
             if (includeInactive || t.go.activeInHierarchy) r.AddRange(t.go.comps.OfType<T>());
         return r.ToArray();
     }
-    public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-        World.Send(this, methodName, value, options == SendMessageOptions.RequireReceiver);
     public static GameObject Find(string name) => World.Ordered().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
 }
 
@@ -63,14 +58,10 @@ public class Component : Object
     public Transform transform => go?.transform;
     public string tag { get => go.tag; set => go.tag = value; }
     public T GetComponent<T>() => go.GetComponent<T>();
-    public Component GetComponent(Type type) => go.GetComponent(type);
-    public T[] GetComponents<T>() => go.GetComponents<T>();
     public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
     public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-    public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     public T GetComponentInParent<T>(bool includeInactive = false) => go.GetComponentInParent<T>(includeInactive);
     public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
-    public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
 }
 
 public class Behaviour : Component

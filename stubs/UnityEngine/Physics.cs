@@ -4,8 +4,6 @@ using System.Linq;
 
 namespace UnityEngine;
 
-[Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-
 public struct Ray
 {
     public Vector3 origin, direction;
@@ -74,13 +72,6 @@ public class BoxCollider : Collider
     }
 }
 
-public class SphereCollider : Collider
-{
-    [field: SerializeField] public Vector3 center { get; set; }
-    [field: SerializeField] public float radius { get; set; } = 0.5f;
-    public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * (2f * radius * MaxScale(transform)));
-}
-
 // Move only displaces the transform: nothing blocks it and there is no ground to fall to.
 public class CharacterController : Collider
 {
@@ -95,11 +86,10 @@ public class CharacterController : Collider
             return new Bounds(transform.TransformPoint(center), new Vector3(2 * radius * s, MathF.Max(height, 2 * radius) * s, 2 * radius * s));
         }
     }
-    public CollisionFlags Move(Vector3 motion)
+    public void Move(Vector3 motion)
     {
-        if (!enabled) return CollisionFlags.None;
+        if (!enabled) return;
         transform.position += motion;
-        return CollisionFlags.Below;
     }
 }
 

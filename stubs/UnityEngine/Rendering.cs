@@ -11,9 +11,8 @@ public class Light : Behaviour
 
 public class ParticleSystem : Component
 {
-    public bool isPlaying { get; private set; }
-    public void Play() => isPlaying = true;
-    public void Stop() => isPlaying = false;
+    public void Play() { }
+    public void Stop() { }
 }
 
 public sealed class Shader : Object
@@ -29,14 +28,8 @@ public class Material : Object
     public Material(Shader shader) { this.shader = shader; name = shader ? shader.name : ""; }
     public Material(Material source) { shader = source.shader; name = source.name; foreach (var kv in source._p) _p[kv.Key] = kv.Value; }
     public Shader shader { get; set; }
-    public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
     public void SetColor(int nameID, Color value) => _p[nameID] = value;
-    public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-    public Color GetColor(int nameID) => _p.TryGetValue(nameID, out var v) && v is Color c ? c : Color.white;
-    public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
     public void SetFloat(int nameID, float value) => _p[nameID] = value;
-    public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-    public float GetFloat(int nameID) => _p.TryGetValue(nameID, out var v) && v is float f ? f : 0f;
 }
 
 public class Sprite : Object { }

@@ -13,9 +13,7 @@ public abstract class TMP_Text : MaskableGraphic
     [field: SerializeField] public float fontSize { get; set; } = 36f;
     public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
 
-    public void SetText(string sourceText) => text = sourceText;
     public void SetText(string sourceText, float arg0) => SetText(sourceText, arg0, 0, 0);
-    public void SetText(string sourceText, float arg0, float arg1) => SetText(sourceText, arg0, arg1, 0);
 
     // "{0}" prints the number rounded to a whole one; "{0:2}" with that many decimals, as TMP does.
     public void SetText(string sourceText, float arg0, float arg1, float arg2)

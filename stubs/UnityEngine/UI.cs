@@ -62,7 +62,7 @@ public class Slider : Selectable
     }
 }
 
-// While enabled, places its active children at the end of each frame: anchoredPosition.x = i * spacing (y for vertical).
+// While enabled, places its active children at the end of each frame: anchoredPosition.x = i * spacing.
 [RequireComponent(typeof(RectTransform))]
 public abstract class LayoutGroup : UIBehaviour
 {
@@ -75,7 +75,7 @@ public abstract class LayoutGroup : UIBehaviour
             foreach (var r in l.transform.kids.Where(k => k.go.activeSelf).OfType<RectTransform>().ToArray())
             {
                 var p = r.anchoredPosition;
-                if (l.Vertical) p.y = -i++ * l.spacing; else p.x = i++ * l.spacing;
+                p.x = i++ * l.spacing;
                 r.anchoredPosition = p;
             }
         }
@@ -85,7 +85,5 @@ public abstract class LayoutGroup : UIBehaviour
 public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 {
     [field: SerializeField] public float spacing { get; set; }
-    internal virtual bool Vertical => false;
 }
 public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { internal override bool Vertical => true; }

@@ -42,7 +42,6 @@ namespace UnityEngine.Playables
             if (!IsValid()) return;
             Stop();
             data.destroyed = true;
-            foreach (PlayableNode n in data.nodes.ToArray()) n.behaviour?.OnPlayableDestroy(new Playable(n));
         }
 
         internal Playable AddNode(int inputCount, PlayableBehaviour behaviour)
@@ -88,8 +87,6 @@ namespace UnityEngine.Playables
         private PlayableHandle _handle;
 
         public static ScriptPlayable<T> Create(PlayableGraph graph, int inputCount = 0) => Make(graph, new T(), inputCount);
-        public static ScriptPlayable<T> Create(PlayableGraph graph, T template, int inputCount = 0)
-            => Make(graph, template != null ? (T)template.CloneBehaviour() : new T(), inputCount);
         private static ScriptPlayable<T> Make(PlayableGraph graph, T behaviour, int inputCount)
             => new() { _handle = graph.AddNode(inputCount, behaviour).GetHandle() };
 
@@ -114,9 +111,7 @@ namespace UnityEngine.Playables
     public abstract class PlayableBehaviour
     {
         public virtual void OnGraphStop(Playable playable) { }
-        public virtual void OnPlayableDestroy(Playable playable) { }
         public virtual void ProcessFrame(Playable playable, FrameData info, object playerData) { }
-        internal object CloneBehaviour() => MemberwiseClone();
     }
 
     public abstract class PlayableAsset : ScriptableObject
