@@ -213,7 +213,7 @@ public class WorldTests : GameTest
         Run("mouse 660 540");   // facing +z again
         WalkAround(31);   // the first battle after the load starts with the saved HP
         Assert.True(BattleManager.Instance.IsBattleActive);
-        Assert.Contains($"PlayerHP: slider {hp}/120", Screen());
+        Assert.Contains($"PlayerHP: slider {hp}/{Player.EffectiveMaxHP}", Screen());
     }
 
     [Fact]
