@@ -80,11 +80,11 @@ public class BattleEntity : MonoBehaviour
     {
         _animator = GetComponentInChildren<Animator>();
         _animSignal = _animator != null
-            ? _animator.GetComponent<BattleAnimationSignal>()
-              ?? _animator.gameObject.AddComponent<BattleAnimationSignal>()
+            ? _animator.TryGetComponent(out BattleAnimationSignal signal)
+              ? signal : _animator.gameObject.AddComponent<BattleAnimationSignal>()
             : null;
-        _passiveHandler = GetComponent<PassiveSkillHandler>()
-                       ?? gameObject.AddComponent<PassiveSkillHandler>();
+        _passiveHandler = TryGetComponent(out PassiveSkillHandler handler)
+                       ? handler : gameObject.AddComponent<PassiveSkillHandler>();
 
         currentHP = BaseMaxHP;
         currentStamina = BaseMaxStamina;

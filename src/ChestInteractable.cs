@@ -61,15 +61,15 @@ public class ChestInteractable : MonoBehaviour
     {
         if (_opened) return;
 
-        if (_playerTransform == null)
-            return;
-
         if (_controller == null)
         {
             _controller = ThirdPersonController.Instance;
             if (_controller != null)
                 _playerTransform = _controller.transform;
         }
+
+        if (_playerTransform == null)
+            return;
 
         if (_controller == null || !_controller.enabled)
         {

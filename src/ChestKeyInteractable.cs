@@ -53,15 +53,15 @@ public class ChestKeyInteractable : MonoBehaviour
     {
         if (_collected) return;
 
-        if (_playerTransform == null)
-            return;
-
         if (_controller == null)
         {
             _controller = ThirdPersonController.Instance;
             if (_controller != null)
                 _playerTransform = _controller.transform;
         }
+
+        if (_playerTransform == null)
+            return;
 
         if (_controller == null || !_controller.enabled)
         {

@@ -47,7 +47,6 @@ public class DoorInteractable : MonoBehaviour
     private void Update()
     {
         if (_isOpen) return;
-        if (_playerTransform == null) return;
 
         // Ссылка на игрока могла стать "отменённым" Unity-null'ом после смены сцены.
         if (_controller == null)
@@ -56,6 +55,7 @@ public class DoorInteractable : MonoBehaviour
             if (_controller != null)
                 _playerTransform = _controller.transform;
         }
+        if (_playerTransform == null) return;
 
         // Игрок выключен во время боя — скрываем оба хинта, взаимодействие недоступно
         if (_controller == null || !_controller.enabled)

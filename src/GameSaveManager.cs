@@ -243,7 +243,7 @@ public class GameSaveManager : MonoBehaviour
     {
         return worldResetter != null && worldResetter.battleZones != null
             ? worldResetter.battleZones
-            : FindObjectsByType<BattleZone>(FindObjectsSortMode.None);
+            : FindObjectsByType<BattleZone>(FindObjectsInactive.Include, FindObjectsSortMode.None);
     }
 
     private ChestInteractable[] GetChests()
@@ -267,6 +267,6 @@ public class GameSaveManager : MonoBehaviour
 
     private WorldObjectToggle[] GetToggles()
     {
-        return FindObjectsByType<WorldObjectToggle>(FindObjectsSortMode.None);
+        return FindObjectsByType<WorldObjectToggle>(FindObjectsInactive.Include, FindObjectsSortMode.None);
     }
 }

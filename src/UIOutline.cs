@@ -97,7 +97,8 @@ public class UIOutline : MonoBehaviour
         {
             ApplyOutline(ComputeCurrentColor(), ComputeCurrentWidth(), false);
         }
-        else if (Application.isEditor && _image != null && _image.material != null && _image.material.shader.name == "UI/Outline")
+        else if (Application.isEditor && _image != null && _image.material != null && _image.material.shader.name == "UI/Outline"
+                 && _image.material.hideFlags == HideFlags.HideAndDontSave)
         {
             _instantiatedMaterial = _image.material;
             ApplyOutline(ComputeCurrentColor(), ComputeCurrentWidth(), false);
@@ -113,7 +114,7 @@ public class UIOutline : MonoBehaviour
 
         if (!Application.isPlaying && !previewInEditMode)
         {
-            ApplyOutline(ComputeCurrentColor(), ComputeCurrentWidth(), false);
+            ApplyOutline(outlineColor, outlineWidth, false);
             return;
         }
 

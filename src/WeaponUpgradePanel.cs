@@ -20,8 +20,8 @@ public class WeaponUpgradePanel : MonoBehaviour
 
     private void Awake()
     {
-        _canvasGroup = GetComponent<CanvasGroup>()
-            ?? gameObject.AddComponent<CanvasGroup>();
+        _canvasGroup = TryGetComponent(out CanvasGroup group)
+            ? group : gameObject.AddComponent<CanvasGroup>();
         gameObject.SetActive(false);
     }
 

@@ -75,7 +75,7 @@ public class WorldResetter : MonoBehaviour
             if (door != null) door.ResetDoor();
 
         // ─── 3b. Сбросить WorldObjectToggle с resetOnDeath ──────────────────
-        foreach (WorldObjectToggle toggle in FindObjectsByType<WorldObjectToggle>(FindObjectsSortMode.None))
+        foreach (WorldObjectToggle toggle in FindObjectsByType<WorldObjectToggle>(FindObjectsInactive.Include, FindObjectsSortMode.None))
             if (toggle != null && toggle.ShouldResetOnDeath) toggle.ResetToggle();
 
         // ─── 4. Сбросить апгрейды ────────────────────────────────────────────

@@ -52,6 +52,8 @@ public class Object
     public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive = FindObjectsInactive.Exclude) where T : Object => FindAnyObjectByType<T>(findObjectsInactive);
     public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object => World.FindAll<T>(includeInactive).ToArray();
     public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => World.FindAll<T>(false).ToArray();
+    public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object =>
+        World.FindAll<T>(findObjectsInactive == FindObjectsInactive.Include).ToArray();
 }
 
 public class ScriptableObject : Object

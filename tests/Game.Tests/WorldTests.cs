@@ -126,6 +126,13 @@ public class WorldTests : GameTest
         Run("click Lever");
         Assert.True(bridge.activeSelf);
         Assert.False(gate.activeSelf);
+        // a lever that resets on death is reset by the new life even while its object is off
+        GameObject lever = Find("LeverSwitch");
+        Make.Set(lever.GetComponent<WorldObjectToggle>(), "resetOnDeath", true);
+        lever.SetActive(false);
+        Object.FindAnyObjectByType<WorldResetter>().ResetWorld();
+        Assert.False(bridge.activeSelf);
+        Assert.True(gate.activeSelf);
     }
 
     [Fact]
