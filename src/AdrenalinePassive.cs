@@ -31,6 +31,7 @@ public class AdrenalinePassive : IPassiveEffect
                     // Возвращаем стамину, потраченную на карту уклонения
                     int staminaRefund = evt.Card.staminaCost;
                     owner.currentStamina = Mathf.Min(owner.EffectiveMaxStamina, owner.currentStamina + staminaRefund);
+                    owner.NotifyStaminaChanged();
                 }
             })
             .AddTo(cd);

@@ -197,6 +197,9 @@ public class BattleEntity : MonoBehaviour
     /// </summary>
     public void NotifyHealthChanged() => OnHealthChanged();
 
+    /// <summary>Принудительно обновляет UI стамины после прямого изменения currentStamina.</summary>
+    public void NotifyStaminaChanged() => OnStaminaChanged();
+
     // ─── UI ─────────────────────────────────────────────────────────────────
 
     public void SetBattleUI(BattleUI ui) => _battleUI = ui;

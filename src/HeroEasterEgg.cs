@@ -21,7 +21,7 @@ public class HeroEasterEgg : MonoBehaviour
         if (Mouse.current.leftButton.wasPressedThisFrame)
             if (Physics.Raycast(Camera.main.ScreenPointToRay(Mouse.current.position.ReadValue()),
                     out RaycastHit hit))
-                if (hit.collider.TryGetComponent<HeroEasterEgg>(out HeroEasterEgg egg))
+                if (hit.collider.TryGetComponent<HeroEasterEgg>(out HeroEasterEgg egg) && egg == this)
                     animator.SetTrigger(EasterEgg);
     }
 }

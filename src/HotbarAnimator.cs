@@ -13,7 +13,7 @@ public class HotbarAnimator : MonoBehaviour
     public void PlayDealAnimation(System.Collections.Generic.List<CardView> cards)
     {
         if (_activeAnimation != null)
-            StopCoroutine(_activeAnimation);
+            StopAllCoroutines();
 
         _activeAnimation = StartCoroutine(AnimateCards(cards));
     }

@@ -8,7 +8,7 @@ public class SettingsButton : MonoBehaviour
 
     private void Awake()
     {
-        settingsButton = GetComponent<Button>();
+        if (settingsButton == null) settingsButton = GetComponent<Button>();
     }
 
     private void Start()

@@ -120,6 +120,7 @@ public class WeaponSelectMenuUI : MonoBehaviour
     public void OnEnterDungeon()
     {
         if (_selected == null) return;
+        if (enterButton) enterButton.gameObject.SetActive(false);
         EnterSequenceAsync().Forget();
     }
 
