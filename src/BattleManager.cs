@@ -177,7 +177,7 @@ public class BattleManager : MonoBehaviour
                 _bus.Raise(new RoundStartEvent { Round = round });
 
                 playerEntity.DrawHand();
-                enemy.PlanRound(3);
+                enemy.PlanRound(RoundResolver.StepsPerRound);
 
                 // ── ФАЗА 1: выбор карт (ждём Confirm) ──
                 Cursor.visible   = true;
