@@ -133,11 +133,11 @@ public class BattleEntity : MonoBehaviour
         int defence     = EffectiveDefence + Effects.GetBonusDefence();
         float effectMul = Effects.GetDamageAmplify();
         int afterEffect = Mathf.RoundToInt(rawAmount * effectMul);
-        int final_      = StatsModifier.ApplyDamageReceived(afterEffect, defence);
-        currentHP = Mathf.Max(0, currentHP - final_);
+        int finalDamage = StatsModifier.ApplyDamageReceived(afterEffect, defence);
+        currentHP = Mathf.Max(0, currentHP - finalDamage);
         OnHealthChanged();
 
-        _bus?.Raise(new DamagedEvent { Target = this, Source = source, Amount = final_ });
+        _bus?.Raise(new DamagedEvent { Target = this, Source = source, Amount = finalDamage });
 
         float pct = (float)currentHP / EffectiveMaxHP;
         if (pct <= 0.30f)

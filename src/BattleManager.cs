@@ -218,8 +218,8 @@ public class BattleManager : MonoBehaviour
                 return;
             }
 
-            if (_activeBattleZone?.enemy?.weapon?.currencyReward is int vitReward && vitReward > 0)
-                CurrencyStorage.Instance?.Add(vitReward);
+            if (_activeBattleZone?.enemy?.weapon?.currencyReward is int reward && reward > 0)
+                CurrencyStorage.Instance?.Add(reward);
 
             _ui?.ShowResult(true);
             await UniTask.Delay(800, cancellationToken: token);
