@@ -235,8 +235,7 @@ public class BattleManager : MonoBehaviour
 
     private async UniTask ShowWeaponUpgradesAsync(CancellationToken token)
     {
-        var panel = _weaponUpgradePanel;
-        if (panel == null) return;
+        if (_weaponUpgradePanel == null) return;
 
         var tracker = WeaponUpgradeTracker.Instance;
         var upgrades = WeaponUpgradeGenerator.Generate(
@@ -257,7 +256,7 @@ public class BattleManager : MonoBehaviour
         Cursor.lockState = CursorLockMode.None;
 
         var tcs = new UniTaskCompletionSource();
-        panel.Show(upgrades, playerEntity, () => tcs.TrySetResult());
+        _weaponUpgradePanel.Show(upgrades, playerEntity, () => tcs.TrySetResult());
         await tcs.Task.AttachExternalCancellation(token);
     }
 

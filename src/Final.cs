@@ -6,8 +6,7 @@ public class Final : MonoBehaviour
     void OnTriggerEnter(Collider other)
     {
 
-        ThirdPersonController controller;
-        if (other.TryGetComponent<ThirdPersonController>(out controller))
+        if (other.TryGetComponent<ThirdPersonController>(out _))
         {
             SceneManager.LoadScene("Final");
             

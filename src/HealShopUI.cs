@@ -89,12 +89,10 @@ public class HealShopUI : MonoBehaviour
 
     private void TryOpen()
     {
-        var bm = _battleManager;
-        if (bm != null && bm.IsBattleActive) return;
+        if (_battleManager != null && _battleManager.IsBattleActive) return;
 
-        var player = _player;
-        if (player == null) return;
-        if (player.currentHP >= player.EffectiveMaxHP) return;
+        if (_player == null) return;
+        if (_player.currentHP >= _player.EffectiveMaxHP) return;
 
         _healAmount = 1;
         _isOpen = true;
@@ -103,7 +101,7 @@ public class HealShopUI : MonoBehaviour
         Cursor.lockState = CursorLockMode.None;
         Cursor.visible = true;
 
-        RefreshUI(player);
+        RefreshUI(_player);
         CancelFade();
         _fadeCts = new CancellationTokenSource();
         FadeAsync(0f, 1f, interactive: true, _fadeCts.Token).Forget();
@@ -154,14 +152,13 @@ public class HealShopUI : MonoBehaviour
 
     private void OnConfirm()
     {
-        var player = _player;
         var currency = CurrencyStorage.Instance;
-        if (player == null || currency == null) return;
+        if (_player == null || currency == null) return;
 
         int totalCost = _healAmount * CostPerHP;
         if (!currency.Spend(totalCost)) return;
 
-        player.Heal(_healAmount);
+        _player.Heal(_healAmount);
         Close();
     }
 
